@@ -15,11 +15,8 @@ internal static class TelemetryConsent
 
     public static void ShowIfNeeded(Window owner, ProductInfo product)
     {
-        var path = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-            "WelviLin",
-            product.Name,
-            "launch.json");
+        // The product's folder is the one that holds the log's folder.
+        var path = Path.Combine(Path.GetDirectoryName(DesktopDiagnostics.LogDirectory)!, "launch.json");
         var preference = Load(path);
         if (preference is null)
         {
@@ -72,7 +69,7 @@ internal static class TelemetryConsent
     {
         try
         {
-            using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+            using var client = new HttpClient();
             var endpoint = Environment.GetEnvironmentVariable("WELVILIN_TELEMETRY_URL") ?? DefaultEndpoint;
             using var response = await client.PostAsJsonAsync(
                 endpoint, new { installationId, slug, ProductInfo.Version });
