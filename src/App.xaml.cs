@@ -64,8 +64,7 @@ namespace WelviLin.Desktop
                 // ExceptionObject need not be an Exception, so it is logged as text, but only a
                 // real Exception gets the dialog.
                 Write("Process failure", e.ExceptionObject?.ToString() ?? "Unknown error");
-                var exception = e.ExceptionObject as Exception;
-                if (exception is not null)
+                if (e.ExceptionObject is Exception exception)
                 {
                     ShowFailure(exception);
                 }
@@ -92,7 +91,7 @@ namespace WelviLin.Desktop
             try
             {
                 MessageBox.Show(
-                    $"WelviLin could not continue this operation. Please reopen the app.\n\n" +
+                    "WelviLin could not continue this operation. Please reopen the app.\n\n" +
                     $"{exception.GetBaseException().Message}\n\n" +
                     $"Details were saved locally, if writable:\n{LogPath}\n\n" +
                     "No diagnostic information was sent to WelviLin.",
